@@ -69,8 +69,7 @@ class Program
         // Wait up to 5 seconds for a frame
         if (frameCaptured.WaitOne(5000))
         {
-            string tempPath = Path.GetTempPath();
-            string filename = Path.Combine(tempPath, $"snapshot_{DateTime.Now:yyyyMMdd_HHmmss}.jpg");
+            string filename = Path.Combine(Path.GetTempPath(), $"snapshot_{DateTime.Now:yyyyMMdd_HHmmss}.jpg");
             latestFrame.RotateFlip(RotateFlipType.RotateNoneFlipX);
             latestFrame.Save(filename, ImageFormat.Jpeg);
             Console.WriteLine($"Snapshot saved to: {filename}");
